@@ -19,6 +19,11 @@ namespace TradeComExample_ZENREREX {
         /// form's encoding before it is shown.
         /// </summary>
         private void OnGetStatusUpdateUI(object sender, Intelligence.COM_STATUS staus, byte[] msg) {
+            // Like the other gateway events, a status can arrive on a non-UI thread.
+            if (this.InvokeRequired) {
+                this.Invoke(new OnGetStatus_EventHandler(OnGetStatusUpdateUI), new object[] { sender, staus, msg });
+                return;
+            }
             // 6: 系統狀態碼物件. 
             Smart.TaiFexCom o = (Smart.TaiFexCom)sender;
             // 7: 成功登入, 唯一系統狀態代碼包

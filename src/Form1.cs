@@ -1,5 +1,6 @@
 using Intelligence;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -12,6 +13,42 @@ namespace TradeComExample_ZENREREX
     public partial class Form1 : Form
     {        
         private System.Windows.Forms.Label lbSTPRes;
+
+        private TaiFexCom tfcom;
+        private Encoding encoding = Encoding.UTF8;
+        private List<PT04308_2> list4308 = new List<PT04308_2>();
+        private List<PT04310_2> list4310 = new List<PT04310_2>();
+        private List<PT04312_2> list4312 = new List<PT04312_2>();
+        private List<PT04314_2> list4314 = new List<PT04314_2>();
+        private List<P007019_2> list7019 = new List<P007019_2>();
+        private List<P007019_2> list7020 = new List<P007019_2>();
+        private List<P007019_2> list7021 = new List<P007019_2>();
+        private List<P007019_2> list7022 = new List<P007019_2>();
+
+        // One caption for each property of the row type, in order.
+        private static readonly string[] header4302_1 = { "股票代號", "買賣", "股數", "金額" };
+        private static readonly string[] header4302_2 = { "帳號", "幣別", "買進金額", "賣出金額", "淨收付" };
+        private static readonly string[] header4304 = { "交易日期", "委託書號", "股票代號", "買賣", "股數", "成交價", "金額" };
+        private static readonly string[] header4306 = { "交易日期", "買進金額", "賣出金額", "淨收付" };
+        private static readonly string[] header4308 = { "股票代號", "股票名稱", "交易類別", "股數", "平均成本", "參考價", "市值", "未實現損益" };
+        private static readonly string[] header4310 = { "股票代號", "股票名稱", "庫存" };
+        private static readonly string[] header4312 = { "交易日期", "股票代號", "買賣", "股數", "金額" };
+        private static readonly string[] header4314 = { "交易日期", "股票代號", "股數", "賣出金額", "成本", "損益" };
+        private static readonly string[] header7019 = { "申請日期", "申請時間", "訊息序號", "申請類別", "子類別", "股票代號", "股數", "賣方", "對方帳號", "狀態" };
+        private static readonly string[] header7020 = header7019, header7021 = header7019, header7022 = header7019;
+
+        public Form1()
+        {
+            InitializeComponent();
+            tfcom = new TaiFexCom();
+            tfcom.OnRcvMessage += OnRcvMessage;
+            tfcom.OnGetStatus += OnGetStatusUpdateUI;
+            tfcom.OnRcvServerTime += OnRcvServerTime;
+            tfcom.OnRecoverStatus += OnRecoverStatus;
+            InitDGVHeader();
+            cbWsKind.SelectedIndex = 0;
+            cbSTPAkind.SelectedIndex = 0;
+        }
 
         /// <summary>
         /// OnRcvMessage 掛載事件
