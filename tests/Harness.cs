@@ -18,6 +18,7 @@ namespace Tests
     {
         static readonly Control ui = StartUi();
         public readonly Form1 Form;
+        public readonly GatewayServer.Server Server;
 
         static Control StartUi()
         {
@@ -33,7 +34,8 @@ namespace Tests
         public Harness()
         {
             int port = FreePort(), pushPort = FreePort();
-            new GatewayServer.Server(AppDomain.CurrentDomain.BaseDirectory).Start(port, pushPort);
+            Server = new GatewayServer.Server(AppDomain.CurrentDomain.BaseDirectory);
+            Server.Start(port, pushPort);
             Form = Ui(() => { Form1 f = new Form1(); f.Show(); return f; });
             Set("cbPort", port.ToString());
             Set("cbPort2", pushPort.ToString());

@@ -117,7 +117,7 @@ namespace Smart
                 {
                     object o;
                     try { o = new BinaryFormatter().Deserialize(c.GetStream()); }
-                    catch (Exception ex) { try { Close(c, ex.GetBaseException().Message); } catch (Exception) { } return; }
+                    catch (Exception) { try { Close(c, "連線中斷"); } catch (Exception) { } return; }
                     try { Dispatch(o); }
                     catch (Exception ex) { WriterLog(ex.ToString()); }
                 }

@@ -108,7 +108,9 @@ namespace GatewayServer
                 else if (name == "Logout") Drop(s);
                 else if (name == "Subscribe") { s.Subscribed = true; Status(s, COM_STATUS.Register_Success, Topic(s.User)); }
                 else if (name == "Recover") Recover(s);
-                else Trade(s, a);
+                else
+                    try { Trade(s, a); }
+                    catch (Exception ex) { Console.WriteLine("{0}: {1}", name, ex.Message); }
             }
         }
 
