@@ -60,7 +60,6 @@ namespace Smart
         {
             switch (code)
             {
-                case 0: return "已送出";
                 case -1: return "尚未登入";
                 case -2: return "代碼未輸入";
                 case -4: return "非回傳帳號";

@@ -23,7 +23,7 @@ namespace GatewayServer
         class Session { public TcpClient Client; public User User; public bool Subscribed; public Session Push; }
         class Stock { public string No, Name, Market, Category, MarginRate, ShortRate; public decimal RefPrice; }
 
-        public const string Usage = "usage: 5002 text | 5003 text | 6002 code | 7014 code | 7015 code | 7016 code | 7018 text";
+        const string Usage = "usage: 5002 text | 5003 text | 6002 code | 7014 code | 7015 code | 7016 code | 7018 text";
         readonly Dictionary<string, User> users = new Dictionary<string, User>();
         readonly Dictionary<string, Stock> stocks = new Dictionary<string, Stock>();
         readonly List<Session> sessions = new List<Session>();
