@@ -520,9 +520,9 @@ namespace TradeComExample_ZENREREX {
         //DType: 全部項下的股票現賣及 庫存接續或新增  - 不分市場交易與  非交易市場交易之損益
         string D = (K == "4308" || K == "4312") ? GetStringValue(cbWsDType.Text, ':' , 0) : ""; //依Kind值決定是否取用 DType
 
-        if (D == "4310") list4310.Clear();
-        else if (D == "4312") list4312.Clear();
-        else if (D == "4314") list4314.Clear();
+        if (K == "4310") list4310.Clear();
+        else if (K == "4312") list4312.Clear();
+        else if (K == "4314") list4314.Clear();
         int period = 0;
         //日期起迄分為日期起則以格式8碼顯示，不足8碼顯自行動補0
         string bdate = "";

@@ -304,9 +304,7 @@ namespace TradeComExample_ZENREREX
                             + "[" + pt04310.Code + "][" + pt04310.CodeDesc + "][ 筆數:" + pt04310.NowCount
                             + "/" + pt04310.TotalCount + "]");
 
-                            // TotalCount here is the number of packages, not the number of rows.
-                            // list4310.Count holds the row total.
-                            lbResult.Text = "4310[ " + pt04310.TotalCount + "]筆";
+                            lbResult.Text = "4310[ " + list4310.Count + "]筆";
 
                             dgvWSDetail1.DataSource = list4310;
                             SetWSGridHeader(4310);
@@ -332,7 +330,7 @@ namespace TradeComExample_ZENREREX
                         {
                             AddInfo("RCV 4312 [" + pt04312.Code + "][" + pt04312.CodeDesc + "][ 筆數:" + pt04312.NowCount
                             + "/" + pt04312.TotalCount + "]");
-                            lbResult.Text = "4312[ " + pt04312.TotalCount + "]筆";
+                            lbResult.Text = "4312[ " + list4312.Count + "]筆";
 
                             dgvWSDetail1.DataSource = list4312;
                             SetWSGridHeader(4312);
@@ -357,7 +355,7 @@ namespace TradeComExample_ZENREREX
                         {
                             AddInfo("RCV 4314 [" + pt04314.Code + "][" + pt04314.CodeDesc + "][ 筆數:" + pt04314.NowCount
                             + "/" + pt04314.TotalCount + "]");
-                            lbResult.Text = "4314[ " + pt04314.TotalCount + "]筆";
+                            lbResult.Text = "4314[ " + list4314.Count + "]筆";
 
                             dgvWSDetail1.DataSource = list4314;
                             SetWSGridHeader(4314);
@@ -521,7 +519,7 @@ namespace TradeComExample_ZENREREX
                         break;
                     case DT.P007017:  // 集保數位STP 申請回覆 7017
                         P007017 p007017 = (P007017)package;
-                        AddInfo(string.Format("集保數位STP [{0}] 申請回覆 ID:[{1}]  MSGID:[{2}] CodeMsg:{3}",
+                        AddInfo(string.Format("集保數位STP [{0}] 申請回覆 MSGID:[{1}]  Code:[{2}] CodeMsg:{3}",
                             p007017.ApplyKind,
                             p007017.MSGID,
                             p007017.Code,
@@ -711,8 +709,7 @@ namespace TradeComExample_ZENREREX
                     pbConnQuality.Value = 100 - ConnQuality;
                 }
 
-                // hh is the 12-hour clock with no AM/PM marker, so 13:05 and 01:05 print the same.
-                labelServerTime.Text = string.Format("{0:hh:mm:ss.fff}", serverTime);
+                labelServerTime.Text = string.Format("{0:HH:mm:ss.fff}", serverTime);
                 labelConnQuality.Text = "[" + ConnQuality + "]";
                 #endregion
             }
