@@ -10,7 +10,7 @@ namespace TradeComExample_ZENREREX
         private ComboBox cbHost, cbPort, cbHost2, cbPort2, cbSModType, cbSOrdlot, cbSClass, cbSPF, cbROD, cbKind, cbWsKind, cbWsFtype, cbWsDType;
         private ComboBox cbcreType, cbReasonCode, cb127type, cb235type, cbSTPAkind, cbQdtype;
         private CheckBox cbConn2Push, cbSubReportSecu, cbRecoverSecu, cbShowUI, cb127private;
-        private Button btnLogin, btnLogout, btnSecOrd, btnEarmark, btnWebService, button1, btnTrans, btnTransQ, btnQry;
+        private Button btnLogin, btnLogout, btnSecOrd, btnEarmark, btnWebService, btnCredit, btnTrans, btnTransQ, btnQry;
         private Button btn127, btn235, btn425, btnA63, btnSTPQ;
         private Label labelServerTime, labelConnQuality, lb7012, lbResult, lbResult1;
         private ProgressBar pbConnQuality;
@@ -150,7 +150,7 @@ namespace TradeComExample_ZENREREX
             tbcreBrk = Tb(p, "分公司", 4, 4, 60);
             cbcreType = Cb(p, "類別", 68, 4, 80, "0:類股", "1:股票");
             tbcreNo = Tb(p, "類股/股票代碼", 152, 4, 90);
-            button1 = Btn(p, "查詢", 250, 4, button1_Click);
+            btnCredit = Btn(p, "查詢", 250, 4, btnCredit_Click);
 
             p = Page(tcInput, "匯撥");
             tbbrkTrans = Tb(p, "分公司", 4, 4, 60);

@@ -576,7 +576,7 @@ namespace TradeComExample_ZENREREX {
             cbWsDType.SelectedIndex = 0;
         }
 
-        private void button1_Click(object sender, EventArgs e) {
+        private void btnCredit_Click(object sender, EventArgs e) {
             tcResult.SelectedTab = tpCreditInfo;
             dgv4033.Rows.Clear();
             // Clears the credit grid and leaves one empty row before the query is sent.
@@ -590,7 +590,7 @@ namespace TradeComExample_ZENREREX {
                 string tipMsg = bRet == -1 ? "無權限" : (bRet == -2 ? "股票/類股代碼未輸入" : "查詢錯誤");
                 MessageBox.Show(tipMsg);
             }
-        } // end button1_Click
+        } // end btnCredit_Click
 
         /// <summary>
         /// kind 0 returns the text before the first sepchar, any other kind the text after it;

@@ -38,7 +38,7 @@ namespace Tests
             using (Harness h = new Harness().LoggedIn())
             {
                 h.Set("tbcreNo", "17");
-                h.Click("button1");
+                h.Click("btnCredit");
                 Harness.WaitFor(() => h.Rows("dgv4033") == 4, "credit rows");
                 Assert.Equal("2881", h.Cell("dgv4033", 1, 2));
                 Assert.Equal("17", h.Cell("dgv4033", 3, 9));
