@@ -734,10 +734,6 @@ namespace TradeComExample_ZENREREX
             else
             {
                 #region NoInvoke
-                // This local variable hides any tfcom field, so it refers to the instance that
-                // raised the event.
-                TaiFexCom tfcom = (TaiFexCom)sender;
-
                 // Recovery statuses other than Start and End are not logged.
                 switch (status)
                 {                    
