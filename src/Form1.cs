@@ -531,9 +531,7 @@ namespace TradeComExample_ZENREREX
 
                     case DT.P007019: // 集保存券匯撥申請結果回報 7019
                         P007019 p007019 = (P007019)package;
-                        // These 7019 to 7022 replies test Code against 0, while the 4308 to 4314
-                        // replies compare it with STMessageCode.Success.
-                        if(p007019.Code != 0)
+                        if(p007019.Code != (int)STMessageCode.Success)
                         {
                             AddInfo("RCV 7019 Error:" + p007019.Code);
                             return;
@@ -575,7 +573,7 @@ namespace TradeComExample_ZENREREX
 
                     case DT.P007020: // 成交類資料回報 7020
                         P007020 p007020 = (P007020)package;
-                        if(p007020.Code != 0)
+                        if(p007020.Code != (int)STMessageCode.Success)
                         {
                             AddInfo("RCV 7020 Error:" + p007020.Code);
                             return;
@@ -609,7 +607,7 @@ namespace TradeComExample_ZENREREX
 
                     case DT.P007021: // 券款交割結果批次回報 7021
                         P007021 p007021 = (P007021)package;
-                        if (p007021.Code != 0)
+                        if (p007021.Code != (int)STMessageCode.Success)
                         {
                             AddInfo("RCV 7021 Error:" + p007021.Code);
                             return;
@@ -642,7 +640,7 @@ namespace TradeComExample_ZENREREX
 
                     case DT.P007022: // 申請不成交一批回報 7022
                         P007022 p007022 = (P007022)package;
-                        if (p007022.Code != 0)
+                        if (p007022.Code != (int)STMessageCode.Success)
                         {
                             AddInfo("RCV 7022 Error:" + p007022.Code);
                             return;
